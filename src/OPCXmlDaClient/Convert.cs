@@ -131,7 +131,7 @@ namespace OPCXmlDaClient
 			}
 			
 			// return array.
-			return list.ToArray(elementType.GetType().GetElementType());
+			return list.ToArray(Type.GetType(elementType));
 		}
 
 		/// <summary>
@@ -140,7 +140,7 @@ namespace OPCXmlDaClient
 		public static object ReadValue(String text, XmlQualifiedName type)
 		{
 			// get the equivalent type in C#.
-			System.Type ctype = type.GetType();
+			System.Type ctype = Type.GetType(type);
 
 			if (ctype == null)
 			{
@@ -422,7 +422,7 @@ namespace OPCXmlDaClient
 			}
 
 			// convert simple types.
-			stype = type.GetType();
+			stype = Type.GetType(type);
 
 			if (stype == null)
 			{
