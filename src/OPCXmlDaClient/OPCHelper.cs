@@ -99,7 +99,7 @@ namespace OPCXmlDaClient
                 ref requestedItemName,
                 100,                                // max elements
                 BrowseFilter,
-                browseFilterStr,
+                "",
                 "",
                 returnAllProperties,				// a list of properties is not returned.
                 returnPropertyValues,				// item properties not needed.
@@ -198,20 +198,20 @@ namespace OPCXmlDaClient
                 out items4,
                 out errors4);
 
-            // Replies fill the result in reply order, not by request index. With names {"A", "",
-            // "B"}, the two replies land in slots 0 and 1 and slot 2 stays null.
+            // Each reply fills the slot of the name it was sent for. With names {"A", "", "B"},
+            // the two replies land in slots 0 and 2 and slot 1 stays null.
             w = 0;
             foreach (ItemValue item in items4.Items)
             {
                 /// Get the string value of the values read.
                 if (item.Value != null)
                 {
-                    retBuff[w] = item.Value.ToString();
+                    retBuff[arrIdx[w]] = item.Value.ToString();
                 }
                 else
                 {
                     // "-999" marks a reply item that carried no value.
-                    retBuff[w] = "-999";
+                    retBuff[arrIdx[w]] = "-999";
                 }
                 w++;
             }
