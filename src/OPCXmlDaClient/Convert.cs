@@ -32,7 +32,7 @@ namespace OPCXmlDaClient
 			
 			// LastIndexOf splits at the final colon, so "a:b:c" gives prefix "a:b" and name "c".
 			// With no colon the prefix is empty and the reader is asked for the default namespace.
-			int index = qname.LastIndexOf(":");
+			int index = (qname == null) ? -1 : qname.LastIndexOf(":");
 			if (index != -1)
 			{
 				prefix = qname.Substring(0, index);
@@ -71,7 +71,7 @@ namespace OPCXmlDaClient
 				return null;
 			}
 
-			return name.Name + ":" + name.Namespace;
+			return name.Namespace + ":" + name.Name;
 		}
 
 		/// <summary>
@@ -81,9 +81,9 @@ namespace OPCXmlDaClient
 		{
 			if (reader != null && reader.IsStartElement())
 			{
-				// The type attribute is looked up in the XML Schema namespace. Null is returned
-				// when the reader is not positioned on a start element.
-				return ToQualifiedName(reader, reader.GetAttribute("type", Namespace.XML_SCHEMA));
+				// The type attribute is looked up in the XML Schema instance namespace (xsi:type).
+				// Null is returned when the reader is not positioned on a start element.
+				return ToQualifiedName(reader, reader.GetAttribute("type", Namespace.XML_SCHEMA_INSTANCE));
 			}
 			
 			return null;
@@ -601,13 +601,9 @@ namespace OPCXmlDaClient
 
 				if (original.GetType().IsArray)
 				{
-					foreach (System.Collections.IEnumerator e in (Array)original)
+					foreach (object value in (Array)original)
 					{
-						while (e.MoveNext())
-						{
-							object value = e.Current;
-							list.Add(ChangeType(value, elementType));
-						}
+						list.Add(ChangeType(value, elementType));
 					}
 				}
 				else

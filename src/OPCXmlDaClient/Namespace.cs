@@ -9,10 +9,6 @@ namespace OPCXmlDaClient
 	{	
 		// portions of a qualified name.
 		public const String XML_SCHEMA           = "http://www.w3.org/2001/XMLSchema";
-		/// <summary>
-		/// XML_SCHEMA is the namespace Convert.ReadType uses to find the type attribute, so
-		/// changing it changes which attribute is read.
-		/// </summary>
 		public const String XML_SCHEMA_INSTANCE  = "http://www.w3.org/2001/XMLSchema-instance";
 		public const String OPC                  = "http://schemas.opcfoundation.org/OPC/";
 		public const String OPC_SAMPLE           = "http://schemas.opcfoundation.org/OPCSample/";
