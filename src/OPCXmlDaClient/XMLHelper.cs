@@ -77,6 +77,15 @@ namespace OPCXmlDaClient
 
             while (reader.Read())
             {
+                // Indent grows only when an element, empty or not, directly follows another open
+                // tag, so an element holding only text stays on one line, as in <a>5</a>.
+                // IsStartElement first moves past whitespace and comments to the next content.
+                if (reader.NodeType != XmlNodeType.XmlDeclaration && reader.IsStartElement()
+                    && (preNodeType == XmlNodeType.Element || preNodeType == XmlNodeType.Attribute))
+                {
+                    strXml += "\r\n";
+                    indent += "    "; // 4 spaces
+                }
                 // An empty element is written whole on one line and then counts as closed, so the
                 // next end tag dedents as if after a close.
                 if (reader.IsEmptyElement)
@@ -97,14 +106,6 @@ namespace OPCXmlDaClient
                 }
                 else if (reader.IsStartElement())
                 {
-                    // Indent grows only when a start tag directly follows another open tag, so an
-                    // element holding only text stays on one line, as in <a>5</a>.
-                    if (preNodeType == XmlNodeType.Element || preNodeType == XmlNodeType.Attribute)
-                    {
-                        strXml += "\r\n";
-                        indent += "    "; // 4 spaces
-                    }
-
                     strXml += ReadStartElement(reader, indent);
                 }
                 else if (reader.NodeType == XmlNodeType.EndElement)
