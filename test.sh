@@ -11,4 +11,5 @@ for i in $(seq 100); do
   (exec 3<>/dev/tcp/127.0.0.1/18080) 2>/dev/null && break
   sleep 0.1
 done
-mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/bin/Debug/net48/OPCXmlDaClient.Tests.dll
+packages=$(dotnet nuget locals global-packages --list | sed "s/^global-packages: //")
+mono "${packages%/}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/bin/Debug/net48/OPCXmlDaClient.Tests.dll
