@@ -73,7 +73,7 @@ namespace OPCXmlDaClient
 		// an enum is named by its own name in the namespace of its XmlType attribute.
 		private static XmlQualifiedName Enum(System.Type type)
 		{
-			XmlTypeAttribute attribute = (XmlTypeAttribute)Attribute.GetCustomAttribute(type,typeof(XmlTypeAttribute));
+			XmlTypeAttribute attribute = (XmlTypeAttribute)Attribute.GetCustomAttribute(type, typeof(XmlTypeAttribute));
 			return new XmlQualifiedName(type.Name, attribute.Namespace);
 		}
 
