@@ -128,9 +128,11 @@ namespace OpcXmlDaServer
         // the branches and items one level under ItemName, in the order of the address space.
         static void Browse(XmlWriter w, XmlElement call, DateTime rcvTime)
         {
-            string start = call.GetAttribute("ItemName") == "" ? "" : call.GetAttribute("ItemName") + "/";
+            string itemName = call.GetAttribute("ItemName");
+            string start = itemName == "" ? "" : itemName + "/";
             string filter = call.GetAttribute("BrowseFilter");
-            string nameFilter = "^" + Regex.Escape(call.GetAttribute("ElementNameFilter")).Replace(@"\*", ".*").Replace(@"\?", ".") + "$";
+            string elementNameFilter = call.GetAttribute("ElementNameFilter");
+            string nameFilter = "^" + Regex.Escape(elementNameFilter).Replace(@"\*", ".*").Replace(@"\?", ".") + "$";
             Reply(w, "BrowseResult", call, rcvTime);
             List<string> seen = new List<string>();
             foreach (string name in names)
@@ -142,7 +144,7 @@ namespace OpcXmlDaServer
                 string last = name.Substring(start.Length).Split('/')[0];
                 bool isItem = start + last == name;
                 if (seen.Contains(last) || (filter == "branch" && isItem) || (filter == "item" && !isItem)
-                    || (call.GetAttribute("ElementNameFilter") != "" && !Regex.IsMatch(last, nameFilter)))
+                    || (elementNameFilter != "" && !Regex.IsMatch(last, nameFilter)))
                 {
                     continue;
                 }
