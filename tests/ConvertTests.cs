@@ -83,6 +83,7 @@ public class ConvertTests
         Assert.Equal("P1DT2H3M4.500S", Convert.ToDuration(span));
         Assert.Equal("-PT1M30S", Convert.ToDuration(TimeSpan.FromSeconds(-90)));
         Assert.Equal("PT0S", Convert.ToDuration(TimeSpan.Zero));
+        Assert.Equal(TimeSpan.FromDays(1), Convert.ToTimeSpan(Convert.ToDuration(TimeSpan.FromDays(1))));
         Assert.Equal(span, Convert.ToTimeSpan("P1DT2H3M4.500S"));
         Assert.Equal(TimeSpan.Zero, Convert.ToTimeSpan(""));
 

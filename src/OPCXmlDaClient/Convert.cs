@@ -770,8 +770,11 @@ namespace OPCXmlDaClient
 			}
 
 			// Days are the largest unit used, and zero-valued parts are left out. For example, 1
-			// day 2 h 3 min 4.5 s gives "P1DT2H3M4.500S".
-			retStr += "T";
+			// day 2 h 3 min 4.5 s gives "P1DT2H3M4.500S", and whole days give "P1D" with no "T".
+			if (timespan.Hours > 0 || timespan.Minutes > 0 || timespan.Seconds > 0 || timespan.Milliseconds > 0)
+			{
+				retStr += "T";
+			}
 
 			if (timespan.Hours > 0)
 			{
