@@ -349,7 +349,7 @@ namespace OPCXmlDaClient
                         if (elements[i].HasChildren == true)
                         {
                             // read the children level.
-                            tagBuff = RETURNITEMS(ServiceURL, LocaleId, ClientHandle, elements[i].ItemName, LEVELNO, LEVELLIMIT);
+                            tagBuff = RETURNITEMS(ServiceURL, LocaleId, ClientHandle, elements[i].ItemPath + elements[i].ItemName, LEVELNO, LEVELLIMIT);
                             
                             int secondRows = retBuff.Length + tagBuff.Length;
                             ResizeSDListArray(ref retBuff, secondRows);
