@@ -18,7 +18,7 @@ public class ConvertTests
     {
         XmlDocument doc = new XmlDocument();
         doc.LoadXml("<Value xmlns:xsi='" + Namespace.XML_SCHEMA_INSTANCE + "' xmlns:xsd='" + Namespace.XML_SCHEMA
-            + "' xmlns:opc='" + Namespace.OPC_DATA_ACCESS + "' " + attributes + ">" + content + "</Value>");
+            + "' xmlns:opc='http://opcfoundation.org/webservices/XMLDA/1.0/' " + attributes + ">" + content + "</Value>");
         XmlNodeReader reader = new XmlNodeReader(doc);
         reader.MoveToContent();
         return reader;

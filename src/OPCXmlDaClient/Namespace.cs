@@ -14,7 +14,7 @@ namespace OPCXmlDaClient
 		public const String OPC_SAMPLE           = "http://schemas.opcfoundation.org/OPCSample/";
 
 		// defined namespaces used by the library.
-		public const String OPC_DATA_ACCESS      = "http://opcfoundation.org/webservices/XMLDA/10/";
+		public const String OPC_DATA_ACCESS      = "http://opcfoundation.org/webservices/XMLDA/1.0/";
 		
 		// XML Data Exchange namespaces
 		public const String OPC_DATA_EXCHANGE    = "http://opcfoundation.org/webservices/DX/10/";

@@ -13,7 +13,7 @@ namespace OPCXmlDaClient.opc.xmlda.client
     [WebServiceBinding(Name = "OpcXmlDaSrvSoap", Namespace = OpcXmlDaSrv.NS)]
     public class OpcXmlDaSrv : SoapHttpClientProtocol
     {
-        public const string NS = "http://opcfoundation.org/webservices/XMLDA/1.0/";
+        public const string NS = Namespace.OPC_DATA_ACCESS;
 
         public OpcXmlDaSrv(string url)
         {
