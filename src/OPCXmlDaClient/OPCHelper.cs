@@ -84,7 +84,6 @@ namespace OPCXmlDaClient
             		null;
             returnAllProperties = false;
             returnPropertyValues = false;
-            DateTime beforeBrowse= System.DateTime.Now;
             BrowseElement[] elements;
             OPCError[] errors;
             bool moreElements;
@@ -108,7 +107,6 @@ namespace OPCXmlDaClient
                 out errors,
                 out moreElements
                 );
-            DateTime afterBrowse= System.DateTime.Now;
 
             if (elements != null)
             {
@@ -188,7 +186,6 @@ namespace OPCXmlDaClient
 
             OpcXmlDaSrv da4 = new OpcXmlDaSrv(ServiceURL);
 
-            DateTime beforeWrite = System.DateTime.Now;
             ReplyItemList items4;
             OPCError[] errors4;
             ReplyBase rpy4 = da4.Write(
@@ -252,7 +249,6 @@ namespace OPCXmlDaClient
             // read the tags.
             OpcXmlDaSrv da2 = new OpcXmlDaSrv(ServiceURL);
 
-            DateTime beforeRead = System.DateTime.Now;
             ReplyItemList items2;
             OPCError[] errors2;
 
@@ -261,7 +257,6 @@ namespace OPCXmlDaClient
                 itemlist,
                 out items2,
                 out errors2);
-            DateTime afterRead = System.DateTime.Now;
 
             String tempStr;
             j = 0;
@@ -312,7 +307,6 @@ namespace OPCXmlDaClient
             		null;
             returnAllProperties = false;
             returnPropertyValues = false;
-            DateTime beforeBrowse= System.DateTime.Now;
             BrowseElement[] elements;
             OPCError[] errors;
             bool moreElements;
@@ -334,7 +328,6 @@ namespace OPCXmlDaClient
                 out errors,
                 out moreElements
                 );
-            DateTime afterBrowse= System.DateTime.Now;
 
             if (elements != null)
             {
@@ -399,7 +392,6 @@ namespace OPCXmlDaClient
             		null;
             returnAllProperties = false;
             returnPropertyValues = false;
-            DateTime beforeBrowse = System.DateTime.Now;
             BrowseElement[] elements;
             OPCError[] errors;
             bool moreElements;
@@ -421,7 +413,6 @@ namespace OPCXmlDaClient
                 out errors,
                 out moreElements
                 );
-            DateTime afterBrowse = System.DateTime.Now;
 
             if (elements != null)
             {
