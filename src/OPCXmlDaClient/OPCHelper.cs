@@ -25,9 +25,8 @@ namespace OPCXmlDaClient
             OpcXmlDaSrv da = new OpcXmlDaSrv(ServiceURL);
 
             // get server status.
-            ReplyBase rpy = new ReplyBase();
-            ServerStatus status = new ServerStatus();
-            rpy = da.GetStatus(
+            ServerStatus status;
+            ReplyBase rpy = da.GetStatus(
                 LocaleId,
                 ClientHandle,
                 out status);
@@ -46,9 +45,8 @@ namespace OPCXmlDaClient
             OpcXmlDaSrv da = new OpcXmlDaSrv(ServiceURL);
 
             // get server status.
-            ReplyBase rpy = new ReplyBase();
-            ServerStatus status = new ServerStatus();
-            rpy = da.GetStatus(
+            ServerStatus status;
+            ReplyBase rpy = da.GetStatus(
                 LocaleId,
                 ClientHandle,
                 out status);
@@ -152,7 +150,6 @@ namespace OPCXmlDaClient
 
             WriteRequestItemList writeitems = new WriteRequestItemList();
             writeitems.Items = new ItemValue[size];
-            int j = 0;
             int w = 0;
             for (int i = 0; i < WRITEITEMLIST.Length; i++)
             {
@@ -160,19 +157,17 @@ namespace OPCXmlDaClient
                 // the end of the request array stay null.
                 if (WRITEITEMLIST[i] != "")
                 {
-                    arrIdx[w] = j;
+                    arrIdx[w] = i;
 
                     writeitems.Items[w] = new ItemValue();
                     writeitems.Items[w].ClientItemHandle = "";
                     writeitems.Items[w].ItemName = WRITEITEMLIST[i];
-                    writeitems.Items[w].ClientItemHandle = "";
                     // WRITEVALUELIST is indexed alongside WRITEITEMLIST, so it must be at least as
                     // long. Every value is sent as text qualified as VT_STR.
                     writeitems.Items[w].Value = WRITEVALUELIST[i];
                     writeitems.Items[w].ValueTypeQualifier = new System.Xml.XmlQualifiedName("VT_STR");
                     w++;
                 }
-                j++;
             }
 
             // create the request.
@@ -258,7 +253,6 @@ namespace OPCXmlDaClient
                 out items2,
                 out errors2);
 
-            String tempStr;
             j = 0;
             // Results are placed in reply order, and "-999" marks a reply item that has no value.
             foreach (ItemValue tagValue in items2.Items)
@@ -266,8 +260,7 @@ namespace OPCXmlDaClient
                 /// Get the string value of the values read.
                 if (tagValue.Value != null)
                 {
-                    tempStr = tagValue.Value.ToString();
-                    retBuff[j] = tempStr;
+                    retBuff[j] = tagValue.Value.ToString();
                 }
                 else
                 {
