@@ -174,27 +174,27 @@ namespace OPCXmlDaClient
             strXml += indent;
             strXml += ("<");
             strXml += (reader.Name);
-            bool emptyLinking = false;
+            bool oneAttributePerLine = false;
 
             // With four or more attributes each one goes on its own line, and the closing bracket
             // gets its own line too.
             if (reader.AttributeCount > 3)
             {
-                emptyLinking = true;
+                oneAttributePerLine = true;
             }
 
             if (reader.MoveToFirstAttribute())
             {
                 do
                 {
-                    strXml += emptyLinking ? "\r\n" + indent + "    " : " ";
+                    strXml += oneAttributePerLine ? "\r\n" + indent + "    " : " ";
                     strXml += (reader.Name);
                     strXml += ("=\"");
                     strXml += (reader.Value);
                     strXml += ("\"");
                 } while (reader.MoveToNextAttribute());
             }
-            strXml += emptyLinking ? "\r\n" + indent + ">" : ">";
+            strXml += oneAttributePerLine ? "\r\n" + indent + ">" : ">";
             return strXml;
         }
 
